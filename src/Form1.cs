@@ -13,7 +13,7 @@ using HexaLines.Sounds;
 
 using HexaLines.GameObjects;
 using HexaLines.GameObjects.Cells;
-using HexaLines.HitTests.HitEnums;
+using static HexaLines.HitTests.HitEnums;
 using HexaLines.HitTests;
 using HexaLines.Menus;
 using HexaLines.GameSettings;

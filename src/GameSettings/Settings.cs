@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
 using System.Drawing;
-using HexaLines.GameObjects.Game;
+using static HexaLines.GameObjects.Game;
 using HexaLines.Menus;
 using HexaLines.Other;
 

@@ -3,7 +3,6 @@ using System;
 using HexaLines.HitTests;
 using System.Drawing;
 using HexaLines.Menus;
-using HexaLines.Menus.MenuItems;
 
 using HexaLines.GameObjects;
 using HexaLines.GameSettings;
