@@ -1157,7 +1157,7 @@ namespace HexaLines {
                         {
                             //Stranky 1 a 2
                             Game.ClickedType result = game.ClickOnPoint(new Point(e.X - this.ClientSize.Width / 2, e.Y - (this.ClientSize.Height - bottomHeight) / 2));
-                            if (result == Game.ClickedType.CellAdd)
+                            if (result == Game.ClickedType.CellAdded)
                             {
                                 //Prida se prvni novy cell, az se udela posledni strana Tutorialu, tak smaz tento flag
                                 settings.TutorCanAdd = false;

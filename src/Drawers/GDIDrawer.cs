@@ -303,7 +303,7 @@ namespace HexaLines.Drawers
                 // keep the 7 px inset.
                 if (dpiCoef >= 2.0)
                     rotPos *= 2;
-                if (game.OperationMode == GameObjects.Game.OperationModes.NoRotate)
+                if (game.OperationMode == GameObjects.Game.OperationModes.MovePlan)
                     g.DrawImage(bmpNoRotate, new Rectangle(rotPos, clipRect.Height - bottomPanelHeight + rotPos, bmpNoRotate.Width, bmpNoRotate.Height), 0, 0, bmpNoRotate.Width, bmpNoRotate.Height, GraphicsUnit.Pixel, imgAtt);
                 else g.DrawImage(bmpRotate, new Rectangle(rotPos, clipRect.Height - bottomPanelHeight + rotPos, bmpRotate.Width, bmpRotate.Height), 0, 0, bmpRotate.Width, bmpRotate.Height, GraphicsUnit.Pixel, imgAtt);
                 // triangle

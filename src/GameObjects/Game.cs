@@ -32,6 +32,10 @@ namespace HexaLines.GameObjects
         public PlayerTypes[] PlayerType = new PlayerTypes[3];
         public AI[] ComputerAI = new AI[3];
         public int Seed;
+        /// <summary>
+        /// Added to a side index (mod 6) it gives the side of the neighbour that faces it.
+        /// </summary>
+        public const int ReverseDir = 3;
 
         private ReDrawGameHandler d;
 
