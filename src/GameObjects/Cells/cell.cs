@@ -206,6 +206,8 @@ namespace HexaLines.GameObjects.Cells
             {
                 rotateLeft = genRotate;
             }
+            // GeneratorRotate holds only this tile's turn, not the turns of an earlier tile.
+            GeneratorRotate = 0;
             RotateLines(rotateLeft);
             RecalculateSegmentLengths();
         }
