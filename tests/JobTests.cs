@@ -62,7 +62,7 @@ namespace HexaLines.Tests
             form.Key(Keys.Enter);
             form.Key(Keys.Up);
             Assert.Equal(0, form.MainMenu.SelectedItem);
-            form.Click(form.Item(form.MainMenu, 0));
+            form.ClickAt(form.Item(form.MainMenu, 0));
             Assert.Equal(Status.DemoAlertFromMenu, form.Status);
             Assert.Same(first, form.Game);
 
@@ -79,12 +79,12 @@ namespace HexaLines.Tests
             Cell next = game.NextCell;
 
             // (2, 0) is on the plan, but not beside a placed cell.
-            form.Click(form.OnPlan(new Point(2, 0)));
+            form.ClickAt(form.OnPlan(new Point(2, 0)));
             Assert.Null(game.Cells[2, 0]);
             Assert.Same(next, game.NextCell);
             Assert.Equal(Whose.Player1, game.OnTheMove);
 
-            form.Click(form.OnPlan(new Point(1, 1)));
+            form.ClickAt(form.OnPlan(new Point(1, 1)));
             Assert.Same(next, game.Cells[1, 1]);
             Assert.Equal(Whose.Player1, next.WhoseIs);
             Assert.True(game.PlayerPoints[0] > 1);
@@ -93,7 +93,7 @@ namespace HexaLines.Tests
 
             TestEnv.Pump(() => game.OnTheMove == Whose.Player1);
             Point second = game.AccessibleCells[0];
-            form.Click(form.OnPlan(second));
+            form.ClickAt(form.OnPlan(second));
             Assert.NotNull(game.Cells[second.X, second.Y]);
             Assert.Equal(Whose.Player2, game.OnTheMove);
         }
@@ -130,7 +130,7 @@ namespace HexaLines.Tests
             Cell cell = game.Cells[own.X, own.Y];
             int turn = cell.GeneratorRotate;
             at = form.OnPlan(own);
-            form.Click(new Point(at.X + r, at.Y));
+            form.ClickAt(new Point(at.X + r, at.Y));
             Assert.Equal(Whose.Player1, game.OnTheMove);
 
             // A drag of a sixth of a turn, counter-clockwise.
@@ -148,7 +148,7 @@ namespace HexaLines.Tests
             var form = TestForm.Start();
             Game game = form.NewGame();
 
-            form.Click(new Point(40, form.ClientSize.Height - 20));
+            form.ClickAt(new Point(40, form.ClientSize.Height - 20));
             Assert.Equal(Game.OperationModes.MovePlan, game.OperationMode);
             form.Key(Keys.Right);
             Assert.Equal(Game.OperationModes.RotateCell, game.OperationMode);
@@ -173,9 +173,9 @@ namespace HexaLines.Tests
             int radius = game.CProps.Radius;
             int w = form.ClientSize.Width;
 
-            form.Click(new Point(w - 44, 38));
+            form.ClickAt(new Point(w - 44, 38));
             Assert.True(game.CProps.Radius > radius);
-            form.Click(new Point(w - 44, 112));
+            form.ClickAt(new Point(w - 44, 112));
             Assert.Equal(radius, game.CProps.Radius);
 
             for (int i = 0; i < 20; i++)
@@ -246,7 +246,7 @@ namespace HexaLines.Tests
             Assert.Equal(1, TestEnv.SavedSettings().FinishedGames[0]);
             Assert.Equal(1, TestEnv.SavedSettings().SumFinishedGames);
 
-            form.Click(new Point(10, 10));
+            form.ClickAt(new Point(10, 10));
             Assert.Equal(Status.Achievements, form.Status);
             Assert.Null(form.Game);
         }
@@ -257,7 +257,7 @@ namespace HexaLines.Tests
             var form = TestForm.Start();
             Game game = form.NewGame();
 
-            form.Click(new Point(form.ClientSize.Width - 40, form.ClientSize.Height - 20));
+            form.ClickAt(new Point(form.ClientSize.Width - 40, form.ClientSize.Height - 20));
             Assert.Equal(Status.MainMenu, form.Status);
             Assert.Equal(1, form.MainMenu.SelectedItem);
             Assert.True(form.MainMenu.Items[1].IsActive);
@@ -266,7 +266,7 @@ namespace HexaLines.Tests
 
             form.Key(Keys.Enter);
             Assert.Equal(Status.MainMenu, form.Status);
-            form.Click(form.Item(form.MainMenu, 1));
+            form.ClickAt(form.Item(form.MainMenu, 1));
             Assert.Equal(Status.Active, form.Status);
             Assert.Same(game, form.Game);
         }
@@ -296,16 +296,16 @@ namespace HexaLines.Tests
         public void Job12_TheTutorialLetsYouAddOnceThenRotateAndReturnsToTheMenu()
         {
             var form = TestForm.Start();
-            form.Click(form.Item(form.MainMenu, 3));
+            form.ClickAt(form.Item(form.MainMenu, 3));
             Assert.Equal(Status.Tutorial, form.Status);
             var panel = new Point(10, form.ClientSize.Height - 10);
 
-            form.Click(panel);
+            form.ClickAt(panel);
             Assert.Equal(1, form.Settings.TutorActivePage);
             Game game = form.Game;
-            form.Click(form.OnPlan(new Point(1, 1), form.TutorPanel));
+            form.ClickAt(form.OnPlan(new Point(1, 1), form.TutorPanel));
             Assert.NotNull(game.Cells[1, 1]);
-            form.Click(form.OnPlan(new Point(2, 1), form.TutorPanel));
+            form.ClickAt(form.OnPlan(new Point(2, 1), form.TutorPanel));
             Assert.Null(game.Cells[2, 1]);
             Assert.False(form.Settings.TutorCanAdd);
 
@@ -322,7 +322,7 @@ namespace HexaLines.Tests
             Assert.Equal((turn + 1) % 6, cell.GeneratorRotate);
 
             for (int page = 4; page <= 6; page++)
-                form.Click(panel);
+                form.ClickAt(panel);
             Assert.Equal(Status.MainMenu, form.Status);
             Assert.Null(form.Game);
         }
@@ -337,23 +337,23 @@ namespace HexaLines.Tests
             form.Key(Keys.Enter);
             Assert.Equal(Status.Achievements, form.Status);
 
-            form.Click(form.Settings.AchievPositions[5]);
+            form.ClickAt(form.Settings.AchievPositions[5]);
             Assert.Equal(5, form.Settings.AchievSelectedStar);
             form.Key(Keys.Right);
             form.Key(Keys.Left);
             form.Key(Keys.Left);
             Assert.Equal(4, form.Settings.AchievSelectedStar);
-            form.Click(new Point(form.ClientSize.Width - 3, form.ClientSize.Height / 2));
+            form.ClickAt(new Point(form.ClientSize.Width - 3, form.ClientSize.Height / 2));
             Assert.Equal(4, form.Settings.AchievSelectedStar);
 
             form.Settings.MaxScore[1] = 70;
             form.Settings.WonGames[2] = 3;
             form.Settings.SaveSettings();
-            form.Click(form.Item(form.Settings.ResetButton, 0));
+            form.ClickAt(form.Item(form.Settings.ResetButton, 0));
             Assert.Equal(new int[3], TestEnv.SavedSettings().MaxScore);
             Assert.Equal(new int[3], TestEnv.SavedSettings().WonGames);
 
-            form.Click(form.Item(form.SettingsMenu, 7));
+            form.ClickAt(form.Item(form.SettingsMenu, 7));
             Assert.Equal(Status.MainMenu, form.Status);
         }
 
@@ -361,10 +361,10 @@ namespace HexaLines.Tests
         public void Job14_SoundsAndLanguageCycleAndSaveButTheLockedItemsShowTheNotice()
         {
             var form = TestForm.Start();
-            form.Click(form.Item(form.MainMenu, 5));
+            form.ClickAt(form.Item(form.MainMenu, 5));
             Assert.Equal(Status.SettingsMenu, form.Status);
 
-            form.Click(form.Item(form.SettingsMenu, 5));
+            form.ClickAt(form.Item(form.SettingsMenu, 5));
             Assert.Equal(1, TestEnv.SavedSettings().Sounds);
             form.Key(Keys.Down);
             form.Key(Keys.Right);
@@ -372,19 +372,19 @@ namespace HexaLines.Tests
             Assert.True(TestEnv.SavedSettings().LanguageSet);
             Assert.Equal(1, TestEnv.SavedSettings().Language);
 
-            form.Click(form.Item(form.SettingsMenu, 3));
+            form.ClickAt(form.Item(form.SettingsMenu, 3));
             Assert.Equal(Status.DemoAlertFromSettings, form.Status);
             Assert.Equal(2, form.Settings.GamePlanSize);
             Assert.Equal(0, form.SettingsMenu.Items[3].SelectedParameter);
-            form.Click(new Point(10, 10));
+            form.ClickAt(new Point(10, 10));
             Assert.Equal(Status.SettingsMenu, form.Status);
-            form.Click(form.Item(form.SettingsMenu, 1));
+            form.ClickAt(form.Item(form.SettingsMenu, 1));
             Assert.Equal(Status.DemoAlertFromSettings, form.Status);
             form.Key(Keys.Enter);
             Assert.Equal(Status.SettingsMenu, form.Status);
             Assert.Equal(Game.PlayerTypes.Computer, form.Settings.PlayerType[1]);
 
-            form.Click(form.Item(form.SettingsMenu, 7));
+            form.ClickAt(form.Item(form.SettingsMenu, 7));
             Assert.Equal(Status.MainMenu, form.Status);
         }
 
@@ -401,7 +401,7 @@ namespace HexaLines.Tests
             Assert.Equal(Status.DemoAlertBeforeEnd, form.Status);
             Assert.False(closed);
 
-            form.Click(new Point(10, 10));
+            form.ClickAt(new Point(10, 10));
             Assert.True(closed);
         }
 

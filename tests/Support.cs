@@ -139,7 +139,7 @@ namespace HexaLines.Tests
         public void Down(Point p) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0)); }
         public void Drag(Point p) { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0)); }
         public void Up(Point p) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0)); Draw(); }
-        public void Click(Point p) { Down(p); Up(p); }
+        public void ClickAt(Point p) { Down(p); Up(p); }
         public void Key(Keys key) { OnKeyDown(new KeyEventArgs(key)); Draw(); }
 
         public void Draw()
@@ -189,7 +189,7 @@ namespace HexaLines.Tests
         public Point PlayFirstRound()
         {
             var red = new Point(1, 1);
-            Click(OnPlan(red));
+            ClickAt(OnPlan(red));
             Assert.NotNull(Game.Cells[1, 1]);
             TestEnv.Pump(() => Game.OnTheMove == Cell.WhoseIsType.Player1);
             return red;
