@@ -209,13 +209,9 @@ namespace HexaLines.Tests
             Assert.Equal(Whose.Player1, game.Cells[2, 1].Exits[3]);
             Assert.Single(game.AnimStates1);
 
-            // Red: centre side 0 -> (1,1) 3..4 -> (1,2) 1..3 -> (1,3) 0..1 -> blue's source.
             game = TestEnv.NewGame(2, out settings);
             game.StartGame();
-            game.AddCellToIndex(new Point(1, 1), TestEnv.Line(3, 4));
-            game.AddCellToIndex(new Point(1, 2), TestEnv.Line(1, 2, 3));
-            game.NextCell = TestEnv.Line(0, 1);
-            game.ClickOnPoint(TestEnv.Rel(game, new Point(1, 3)));
+            TestEnv.PourRedIntoBlueSource(game);
 
             Assert.False(game.PlayerIsAlive[2]);
             Assert.Equal(0, game.PlayerPoints[2]);

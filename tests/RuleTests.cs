@@ -174,10 +174,7 @@ namespace HexaLines.Tests
             game = TestEnv.NewGame(2, out settings);
             game.PlayerType[1] = Game.PlayerTypes.Off;
             game.StartGame();
-            game.AddCellToIndex(new Point(1, 1), TestEnv.Line(3, 4));
-            game.AddCellToIndex(new Point(1, 2), TestEnv.Line(1, 2, 3));
-            game.NextCell = TestEnv.Line(0, 1);
-            game.ClickOnPoint(TestEnv.Rel(game, new Point(1, 3)));
+            TestEnv.PourRedIntoBlueSource(game);
             Assert.Equal(Whose.Player1, game.WhoWon);
             Assert.Equal(1, settings.WonGames[0]);
             Assert.True(settings.Achievements[10] && settings.Achievements[14]);

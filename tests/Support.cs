@@ -103,6 +103,18 @@ namespace HexaLines.Tests
             return cell;
         }
 
+        /// <summary>
+        /// Red, on the move, places the last of three tiles that lead its colour from the centre's
+        /// side 0 through (1,1), (1,2) and (1,3) into blue's source at the centre's side 4.
+        /// </summary>
+        public static void PourRedIntoBlueSource(Game game)
+        {
+            game.AddCellToIndex(new Point(1, 1), Line(3, 4));
+            game.AddCellToIndex(new Point(1, 2), Line(1, 2, 3));
+            game.NextCell = Line(0, 1);
+            game.ClickOnPoint(Rel(game, new Point(1, 3)));
+        }
+
         /// <summary>A tile with no line and no exit.</summary>
         public static Cell Blank()
         {
