@@ -72,6 +72,7 @@ namespace HexaLines {
                         
             //Nacteni nastaveni
             settings = new GameSettings.Settings();
+            settings.DemoVersion = demoVersion;
 
             // LoadSettings replaces the settings object. Anything that has to keep the loaded
             // instance, such as the drawer, hit tests and sound provider, must be created after

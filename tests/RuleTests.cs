@@ -272,5 +272,19 @@ namespace HexaLines.Tests
             Assert.True(loaded.DemoVersion);
             Assert.Equal(2, loaded.GamePlanSize);
         }
+
+        [Fact]
+        public void AnUnreadableSettingsFileKeepsTheFreeVersionLocked()
+        {
+            var form = TestForm.Start(settingsFile: "not xml");
+            Assert.True(form.Settings.DemoVersion);
+            Assert.Equal(2, form.Settings.GamePlanSize);
+
+            form.ClickAt(form.Item(form.MainMenu, 5));
+            form.ClickAt(form.Item(form.SettingsMenu, 3));
+            Assert.Equal(GameStatus.StatusType.DemoAlertFromSettings, form.Status);
+            Assert.Equal(2, form.Settings.GamePlanSize);
+            Assert.Equal(0, form.SettingsMenu.Items[3].SelectedParameter);
+        }
     }
 }

@@ -137,9 +137,15 @@ namespace HexaLines.Tests
     /// </summary>
     class TestForm : Form1
     {
-        public static TestForm Start(int seed = 1)
+        /// <summary>settingsFile, when given, is the Settings.xml text in place before the form is built.</summary>
+        public static TestForm Start(int seed = 1, string settingsFile = null)
         {
             TestEnv.Reset();
+            if (settingsFile != null)
+            {
+                new Settings().SaveSettings();
+                File.WriteAllText(TestEnv.SettingsFile, settingsFile);
+            }
             Cell.Rand = new Random(seed);
             var form = new TestForm();
             form.Width = 640;
