@@ -124,6 +124,8 @@ namespace HexaLines {
 
         public void LoadSettings()
         {
+            // Declared outside the try, so the catch can close the file when reading it fails.
+            XmlTextReader rdr = null;
             try
             {
                 string saveDir = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -135,12 +137,17 @@ namespace HexaLines {
                     
                 }
                 XmlSerializer xmlSer = new XmlSerializer(typeof(Settings));
-                XmlTextReader rdr = new XmlTextReader(saveDir + @"\Hexalines\Settings.xml");
+                rdr = new XmlTextReader(saveDir + @"\Hexalines\Settings.xml");
                 rdr.DtdProcessing = DtdProcessing.Prohibit;
 
                 if (!xmlSer.CanDeserialize(rdr))
                 {
+                    // The file is closed before the defaults are written over it, and the
+                    // defaults are then read back from a new reader.
+                    rdr.Close();
                     settings.SaveSettings();
+                    rdr = new XmlTextReader(saveDir + @"\Hexalines\Settings.xml");
+                    rdr.DtdProcessing = DtdProcessing.Prohibit;
                 }
 
                 // From here on, settings is a different instance from the one created in the
@@ -172,6 +179,8 @@ namespace HexaLines {
             catch
             {
                 //Neco je spatne
+                if (rdr != null)
+                    rdr.Close();
             }
             // This runs outside the try, so the menus and strings are built even when loading
             // throws. In that case the constructor's default settings stay in use.

@@ -39,6 +39,11 @@ namespace HexaLines.Tests
                 form.Settings.LanguageSet = true;
                 form.Settings.SaveSettings();
                 Assert.Equal(0, new TestForm().Settings.Language);
+
+                // A file in another format is replaced by the defaults, which load as on a first run.
+                form = TestForm.Start(settingsFile: "<?xml version=\"1.0\"?><Options />");
+                Assert.Equal(1, form.Settings.Language);
+                Assert.NotNull(TestEnv.SavedSettings());
             }
             finally
             {
