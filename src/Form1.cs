@@ -499,8 +499,6 @@ namespace HexaLines {
         protected override void OnPaint(PaintEventArgs e)
         {
             drawer.Draw(e.Graphics);
-            if (e.Graphics != null)
-                e.Graphics.Dispose();
         }
 
 

@@ -165,7 +165,8 @@ namespace HexaLines.Tests
             if (IsDisposed)
                 return;
             using (var bmp = new Bitmap(ClientSize.Width, ClientSize.Height))
-                OnPaint(new PaintEventArgs(Graphics.FromImage(bmp), ClientRectangle));
+            using (var g = Graphics.FromImage(bmp))
+                OnPaint(new PaintEventArgs(g, ClientRectangle));
         }
 
         T Field<T>(string name)

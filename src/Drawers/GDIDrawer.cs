@@ -659,7 +659,7 @@ namespace HexaLines.Drawers
 
             int width = rectangleWholeWindow.Width - 32 * sizeCoef;
             int height = 160 * sizeCoef;
-            // These pens and brushes are created on every call and are not disposed.
+            // These pens and brushes are created on every call and disposed at its end.
             Pen penBlack = new Pen(Color.FromArgb(64, 64, 64), sizeCoef);
             Pen penRed = new Pen(Color.FromArgb(235, 137, 99), sizeCoef);
             Pen penLightRed = new Pen(Color.FromArgb(255, 150, 108), sizeCoef);
@@ -690,6 +690,13 @@ namespace HexaLines.Drawers
             gOff.DrawString("- " + settings.DemoAlertStrings[5][settings.Language], fBlack, bTextBrush, 55 * sizeCoef, y + 96 * sizeCoef);
             gOff.DrawString("- " + settings.DemoAlertStrings[6][settings.Language], fBlack, bTextBrush, 55 * sizeCoef, y + 111 * sizeCoef);
             gOff.DrawString(settings.DemoAlertStrings[7][settings.Language], fWhite, bTextBrush, rectangleWholeWindow.Width / 2, y + 143 * sizeCoef, sfCenter);
+            penBlack.Dispose();
+            penRed.Dispose();
+            penLightRed.Dispose();
+            bBodyBack.Dispose();
+            bTitleBack.Dispose();
+            penLine.Dispose();
+            bTextBrush.Dispose();
         }
 
         /// <summary>
@@ -892,6 +899,7 @@ namespace HexaLines.Drawers
                     g.DrawLines(pen, points);
                 }
             }
+            pen.Dispose();
         }
 
         /// <summary>
@@ -1177,6 +1185,9 @@ namespace HexaLines.Drawers
 
                         SolidBrush b2 = new SolidBrush(Color.FromArgb(220, 220, 220));
                         gOff.DrawString(settings.TutorArrowText[settings.Language], fWhite, b2, points[1].X + (int)(7.0f * dpiCoef), points[0].Y, sf);
+                        b.Dispose();
+                        sf.Dispose();
+                        b2.Dispose();
                     }
                 }
                 else
