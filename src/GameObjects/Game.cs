@@ -168,7 +168,7 @@ namespace HexaLines.GameObjects
                 // tell difference for negative celly, (first line, where are half cells)
                 cell.X = (relativePoint.X + CProps.CellWidth / 2) / CProps.CellWidth + LevelCells;
 
-                if (relativePoint.X + CProps.CellWidth / 2 < 2)
+                if (relativePoint.X + CProps.CellWidth / 2 < 0)
                     cell.X -= 1;
             }
             else
@@ -1549,7 +1549,7 @@ namespace HexaLines.GameObjects
 			// redraw all on game
 			this.d();
 
-            return false;
+            return true;
         }
         #endregion
 
@@ -1578,7 +1578,8 @@ namespace HexaLines.GameObjects
                     if (PlayerType[(int)this.OnTheMove] == PlayerTypes.Player)
                         maxSubseqRemoved = Math.Max(maxSubseqRemoved, subseqRemoved[(int)this.OnTheMove]);
 
-                    maxAllAtOnceRemoved = Math.Max(maxAllAtOnceRemoved, subseqRemoved[(int)this.OnTheMove] - initlRemoved);
+                    if (PlayerType[(int)this.OnTheMove] == PlayerTypes.Player)
+                        maxAllAtOnceRemoved = Math.Max(maxAllAtOnceRemoved, subseqRemoved[(int)this.OnTheMove] - initlRemoved);
                 }
                 else
                 {
