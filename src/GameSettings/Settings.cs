@@ -31,8 +31,8 @@ namespace HexaLines.GameSettings
             // file may already be truncated by FileMode.Create.
             try
             {
-                // If serialization throws, EndWaitCursor is never raised, so the wait cursor set
-                // here stays on.
+                // If serialization throws, the catch raises EndWaitCursor, so the wait cursor set
+                // here does not stay on.
                 if (this.StartWaitCursor != null)
                     StartWaitCursor();
                 // create serializer for "Settings" class
@@ -58,7 +58,11 @@ namespace HexaLines.GameSettings
                 if (this.EndWaitCursor != null)
                     EndWaitCursor();
             }
-            catch { }
+            catch
+            {
+                if (this.EndWaitCursor != null)
+                    EndWaitCursor();
+            }
         }
 
         /// <summary>
