@@ -1576,10 +1576,11 @@ namespace HexaLines.GameObjects
                 if (subseqRemoved[(int)this.OnTheMove] - initlRemoved > 0)
                 {
                     if (PlayerType[(int)this.OnTheMove] == PlayerTypes.Player)
+                    {
                         maxSubseqRemoved = Math.Max(maxSubseqRemoved, subseqRemoved[(int)this.OnTheMove]);
 
-                    if (PlayerType[(int)this.OnTheMove] == PlayerTypes.Player)
                         maxAllAtOnceRemoved = Math.Max(maxAllAtOnceRemoved, subseqRemoved[(int)this.OnTheMove] - initlRemoved);
+                    }
                 }
                 else
                 {
