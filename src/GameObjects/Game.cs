@@ -37,7 +37,7 @@ namespace HexaLines.GameObjects
         /// </summary>
         public const int ReverseDir = 3;
 
-        private ReDrawGameHandler d;
+        private ReDrawGameHandler reDrawGame;
 
         public List<AnimationState> AnimStates1 = new List<AnimationState>();
         public List<AnimationState> AnimStates2 = new List<AnimationState>();
@@ -230,8 +230,8 @@ namespace HexaLines.GameObjects
 
         public event ReDrawGameHandler ReDrawGame
         {
-            add { d += value; }
-            remove { d -= value; }
+            add { reDrawGame += value; }
+            remove { reDrawGame -= value; }
         }
 
         #endregion
@@ -279,11 +279,11 @@ namespace HexaLines.GameObjects
             // add first AccesibleCell - plan center accesible point for first cell
             AccessibleCells.Add(new Point(LevelCells, LevelCells));
 
-            Cell cell11 = new Cell();
-            cell11.GenerateFirstCell();
+            Cell firstCell = new Cell();
+            firstCell.GenerateFirstCell();
 
             // Add the first cell to the middle of the board
-            AddCell(new Point(0, 0), cell11);
+            AddCell(new Point(0, 0), firstCell);
 
             TimerAddCell.Interval = 800;
             TimerBeforeRotate.Interval = 300;
@@ -479,13 +479,13 @@ namespace HexaLines.GameObjects
                 MarkCellAsLastChanged(cellIndex);
 
             // set next cell
-            int neightbourIndex;
+            int neighbourIndex;
             for (int i = 0; i < 6; i++)
             {
                 if (isNearbyCell[i] && this.Cells[nearbyCells[i].X,nearbyCells[i].Y] != null)
                 {
-                    neightbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
-                    this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neightbourIndex] = this.Cells[cellIndex.X, cellIndex.Y];
+                    neighbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
+                    this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neighbourIndex] = this.Cells[cellIndex.X, cellIndex.Y];
                     this.Cells[cellIndex.X, cellIndex.Y].NextCell[i] = this.Cells[nearbyCells[i].X, nearbyCells[i].Y];
                 }
             }
@@ -541,8 +541,8 @@ namespace HexaLines.GameObjects
             AddCellToIndex(this.remoteCellIndex, this.NextCell);
             NextPlayer(ClickedType.CellAdded, remoteCellIndex);
             
-            if (this.d != null)
-                d();
+            if (this.reDrawGame != null)
+                reDrawGame();
         }
 
         /// <summary>
@@ -571,13 +571,13 @@ namespace HexaLines.GameObjects
                 bool[] isNearbyCell = new bool[6];
                 Point[] nearbyCells = ReturnNearbyCells(cellIndex, isNearbyCell);
                 
-                int neightbourIndex = 0;
+                int neighbourIndex = 0;
                 for (int i = 0; i < 6; i++)
                 {
                     if (isNearbyCell[i] && this.Cells[nearbyCells[i].X, nearbyCells[i].Y] != null)
                     {
-                        neightbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
-                        this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neightbourIndex] = null;
+                        neighbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
+                        this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neighbourIndex] = null;
                     }
                 }
 
@@ -749,21 +749,21 @@ namespace HexaLines.GameObjects
         public void ChangeWhatCellsAreVisible(Rectangle viewRect, bool reDrawCells)
         {
             // reculc cell structure
-            int X;
+            int posX;
             if (reDrawCells)
             {
-                for (int Y = 0; Y <= LevelCells * 2; Y++)
+                for (int y = 0; y <= LevelCells * 2; y++)
                 {
                     for (int x = 0; x <= LevelCells * 2; x++)
                     {
-                        if (this.Cells[x, Y] != null)
+                        if (this.Cells[x, y] != null)
                         {
-                            X = (x - LevelCells) * CProps.CellWidth;
-                            if (Math.Abs(Y - LevelCells) % 2 != 0)
-                                X += CProps.CellWidth / 2;
-                            this.Cells[x, Y].Position = new Point(X, (Y - LevelCells) * (CProps.Radius + CProps.TopHeight));
+                            posX = (x - LevelCells) * CProps.CellWidth;
+                            if (Math.Abs(y - LevelCells) % 2 != 0)
+                                posX += CProps.CellWidth / 2;
+                            this.Cells[x, y].Position = new Point(posX, (y - LevelCells) * (CProps.Radius + CProps.TopHeight));
 
-                            this.Cells[x, Y].RecalculateInnerLines(this.CProps);
+                            this.Cells[x, y].RecalculateInnerLines(this.CProps);
                         }
                     }
                 }
@@ -1023,17 +1023,17 @@ namespace HexaLines.GameObjects
                 settings.Achievements[9] = true;
 
             // kill rivals
-            for (int theMove = 0; theMove < 3; theMove++)
+            for (int player = 0; player < 3; player++)
             {
-                if (PlayerIsAlive[theMove] && PlayerType[theMove] == PlayerTypes.Player && killRival[theMove])
+                if (PlayerIsAlive[player] && PlayerType[player] == PlayerTypes.Player && killRival[player])
                 {
                     settings.Achievements[10] = true;
 
-                    if (killRivalInMove[theMove] <= 7)
+                    if (killRivalInMove[player] <= 7)
                         settings.Achievements[12] = true;
-                    if (killRivalInMove[theMove] <= 5)
+                    if (killRivalInMove[player] <= 5)
                         settings.Achievements[13] = true;
-                    if (killRivalInMove[theMove] <= 3)
+                    if (killRivalInMove[player] <= 3)
                         settings.Achievements[14] = true;
                 }
             }
@@ -1103,7 +1103,7 @@ namespace HexaLines.GameObjects
                 settings.Achievements[24] = true;
             #endregion
 
-            d();
+            reDrawGame();
 
             settings.SaveSettings();
         }
@@ -1282,8 +1282,8 @@ namespace HexaLines.GameObjects
                 EndRotate(remoteRotateLeft);
             }
 
-            if (this.d != null)
-                this.d();
+            if (this.reDrawGame != null)
+                this.reDrawGame();
         }
         #endregion
 
@@ -1381,7 +1381,7 @@ namespace HexaLines.GameObjects
             if (AnimStates1.Count == 0 && AnimStates2.Count == 0)
                 TimerAnimation.Enabled = false;
 
-            this.d();
+            this.reDrawGame();
         }
         private void timerFirstCell_Tick(object sender, EventArgs e)
         {
@@ -1389,7 +1389,7 @@ namespace HexaLines.GameObjects
                 AnimFirstCell.State = 24;
 
             AnimFirstCell.State--;
-            this.d();
+            this.reDrawGame();
         }
 
         public void RecalculateAnimFirstCellPosition()
@@ -1411,7 +1411,7 @@ namespace HexaLines.GameObjects
             else
                 settings.DisplayMenuArrow = true;
 
-            this.d();
+            this.reDrawGame();
         }
         #endregion
 
@@ -1547,7 +1547,7 @@ namespace HexaLines.GameObjects
 			RecalculateGamePlan(ClickedType.CellCanRotate);
 
 			// redraw all on game
-			this.d();
+			this.reDrawGame();
 
             return true;
         }
@@ -1556,7 +1556,7 @@ namespace HexaLines.GameObjects
         #region game plan recalculations
         private void RecalculateGamePlan(ClickedType clickedType)
         {
-            int initlRemoved = subseqRemoved[(int)this.OnTheMove];
+            int initialRemoved = subseqRemoved[(int)this.OnTheMove];
 
             bool cellWasRemoved;
             do
@@ -1573,13 +1573,13 @@ namespace HexaLines.GameObjects
             // achievements are only updated outside of undo
             if (!lockedHistory)
             {
-                if (subseqRemoved[(int)this.OnTheMove] - initlRemoved > 0)
+                if (subseqRemoved[(int)this.OnTheMove] - initialRemoved > 0)
                 {
                     if (PlayerType[(int)this.OnTheMove] == PlayerTypes.Player)
                     {
                         maxSubseqRemoved = Math.Max(maxSubseqRemoved, subseqRemoved[(int)this.OnTheMove]);
 
-                        maxAllAtOnceRemoved = Math.Max(maxAllAtOnceRemoved, subseqRemoved[(int)this.OnTheMove] - initlRemoved);
+                        maxAllAtOnceRemoved = Math.Max(maxAllAtOnceRemoved, subseqRemoved[(int)this.OnTheMove] - initialRemoved);
                     }
                 }
                 else
@@ -1593,22 +1593,22 @@ namespace HexaLines.GameObjects
         /// <summary>
         /// Remove all traffic and recalculates it again.
         /// </summary>
-        private void RecalculateThisColor(ClickedType clickedType, int thisMove, ref bool cellWasRemoved)
+        private void RecalculateThisColor(ClickedType clickedType, int player, ref bool cellWasRemoved)
         {
             Point start = new Point(LevelCells, LevelCells);
             Point insertedIndex = new Point(-1, -1);
             if (clickedType == ClickedType.CellAdded)
             {
-                insertedIndex = PlayerLastCellIndex[thisMove];
+                insertedIndex = PlayerLastCellIndex[player];
             }
 
-            EmptyThisColor((Cell.WhoseIsType)thisMove);
+            EmptyThisColor((Cell.WhoseIsType)player);
 
-            PlayerPoints[thisMove] = 0;
-            ChangeCell(start, insertedIndex, thisMove * 2, ref cellWasRemoved);
+            PlayerPoints[player] = 0;
+            ChangeCell(start, insertedIndex, player * 2, ref cellWasRemoved);
 
-            if (PlayerIsAlive[thisMove])
-                PlayerPoints[thisMove] = this.Cells[LevelCells, LevelCells].SubTreeLength[thisMove * 2];
+            if (PlayerIsAlive[player])
+                PlayerPoints[player] = this.Cells[LevelCells, LevelCells].SubTreeLength[player * 2];
         }
 
         private void EmptyThisColor(Cell.WhoseIsType whose)
