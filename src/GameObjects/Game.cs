@@ -484,7 +484,7 @@ namespace HexaLines.GameObjects
             {
                 if (isNearbyCell[i] && this.Cells[nearbyCells[i].X,nearbyCells[i].Y] != null)
                 {
-                    neighbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
+                    neighbourIndex = (i + ReverseDir) % 6; // rotate neighbourIndex to opposition
                     this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neighbourIndex] = this.Cells[cellIndex.X, cellIndex.Y];
                     this.Cells[cellIndex.X, cellIndex.Y].NextCell[i] = this.Cells[nearbyCells[i].X, nearbyCells[i].Y];
                 }
@@ -576,7 +576,7 @@ namespace HexaLines.GameObjects
                 {
                     if (isNearbyCell[i] && this.Cells[nearbyCells[i].X, nearbyCells[i].Y] != null)
                     {
-                        neighbourIndex = (i + 3) % 6; // rotate aboitnbourIndex to opposition
+                        neighbourIndex = (i + ReverseDir) % 6; // rotate neighbourIndex to opposition
                         this.Cells[nearbyCells[i].X, nearbyCells[i].Y].NextCell[neighbourIndex] = null;
                     }
                 }
@@ -1657,7 +1657,7 @@ namespace HexaLines.GameObjects
             if (nextCell != null)
             {
                 // Check if can go there, because of the next node
-                nextCellInIndex = (outIndex + 3) % 6; // rotate aboitnbourIndex to opposition
+                nextCellInIndex = (outIndex + ReverseDir) % 6; // rotate nextCellInIndex to opposition
                 if (cell.MiddleLines[outIndex, outIndex] && nextCell.MiddleLines[nextCellInIndex, nextCellInIndex])
                 {
                     // Check if there was a change
@@ -1684,7 +1684,7 @@ namespace HexaLines.GameObjects
                                     if (nextCell.NextCell[i] != null)
                                     {
                                         // to player exit which is in plan center, send lose information
-                                        int nextNextCellInIndex = (i + 3) % 6; // rotate myIndex to opposition
+                                        int nextNextCellInIndex = (i + ReverseDir) % 6; // rotate myIndex to opposition
                                         if ((nextCell.NextCell[i].GameIndex.X == LevelCells && nextCell.NextCell[i].GameIndex.Y == LevelCells) && nextCell.NextCell[i].Exits[nextNextCellInIndex] != Cell.WhoseIsType.Null)
                                         {
                                             Cell.WhoseIsType whoseRemoved = nextCell.NextCell[i].Exits[nextNextCellInIndex];
