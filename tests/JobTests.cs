@@ -212,7 +212,7 @@ namespace HexaLines.Tests
 
             Assert.Null(game.Cells[3, 2]);
             Assert.Equal(Whose.Player1, game.Cells[2, 1].Exits[3]);
-            Assert.Single(game.AnimStates1);
+            Assert.Single(game.AnimRemovedCells);
 
             game = TestEnv.NewGame(2, out settings);
             game.StartGame();

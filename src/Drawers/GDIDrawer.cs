@@ -485,36 +485,36 @@ namespace HexaLines.Drawers
             penCell.Width = game.CProps.OuterLineWidth;
 
             // pri startu se animuji buňky jedna po druhé
-            for (int i = 0; i < game.AnimStates1.Count; i++)
+            for (int i = 0; i < game.AnimRemovedCells.Count; i++)
             {
-                this.cellCenter.X = game.GamePlanShift.X + game.AnimStates1[i].Position.X + clipRect.Width / 2;
-                this.cellCenter.Y = game.GamePlanShift.Y + game.AnimStates1[i].Position.Y + clipRect.Height / 2;
+                this.cellCenter.X = game.GamePlanShift.X + game.AnimRemovedCells[i].Position.X + clipRect.Width / 2;
+                this.cellCenter.Y = game.GamePlanShift.Y + game.AnimRemovedCells[i].Position.Y + clipRect.Height / 2;
                 for (int j = 0; j < 6; j++)
                 {
                     // State runs up to 6. Each outline is scaled by State/6, so State 6 is full
                     // size and State 3 is half size.
-                    drawHexaPoints[j].X = (game.CProps.LinePointsPosition[j].X * game.AnimStates1[i].State) / 6 + cellCenter.X;
-                    drawHexaPoints[j].Y = (game.CProps.LinePointsPosition[j].Y * game.AnimStates1[i].State) / 6 + cellCenter.Y;
+                    drawHexaPoints[j].X = (game.CProps.LinePointsPosition[j].X * game.AnimRemovedCells[i].State) / 6 + cellCenter.X;
+                    drawHexaPoints[j].Y = (game.CProps.LinePointsPosition[j].Y * game.AnimRemovedCells[i].State) / 6 + cellCenter.Y;
                 }
-                drawHexaPoints[6].X = (game.CProps.LinePointsPosition[0].X * game.AnimStates1[i].State) / 6 + this.cellCenter.X;
-                this.drawHexaPoints[6].Y = (game.CProps.LinePointsPosition[0].Y * game.AnimStates1[i].State) / 6 + this.cellCenter.Y;
+                drawHexaPoints[6].X = (game.CProps.LinePointsPosition[0].X * game.AnimRemovedCells[i].State) / 6 + this.cellCenter.X;
+                this.drawHexaPoints[6].Y = (game.CProps.LinePointsPosition[0].Y * game.AnimRemovedCells[i].State) / 6 + this.cellCenter.Y;
                 g.DrawPolygon(this.penCell, this.drawHexaPoints);
             }
 
             // pri startu se animuji buňky jedna po druhé
-            for (int i = 0; i < game.AnimStates2.Count; i++)
+            for (int i = 0; i < game.AnimCollisions.Count; i++)
             {
-                cellCenter.X = game.GamePlanShift.X + game.AnimStates2[i].Position.X + clipRect.Width / 2;
-                cellCenter.Y = game.GamePlanShift.Y + game.AnimStates2[i].Position.Y + clipRect.Height / 2;
+                cellCenter.X = game.GamePlanShift.X + game.AnimCollisions[i].Position.X + clipRect.Width / 2;
+                cellCenter.Y = game.GamePlanShift.Y + game.AnimCollisions[i].Position.Y + clipRect.Height / 2;
                 // The dot shrinks as State grows: at State 0 it is 3 inner line widths across, and
                 // at State 6 it is 2.
-                int minLineLength = game.CProps.InnerLineWidth * 2 + (game.CProps.InnerLineWidth * (6 - game.AnimStates2[i].State)) / 6;
+                int minLineLength = game.CProps.InnerLineWidth * 2 + (game.CProps.InnerLineWidth * (6 - game.AnimCollisions[i].State)) / 6;
                 // The black disc is larger by the bold-minus-inner width, so it shows as an
                 // outline around the coloured disc.
                 int shadow = game.CProps.InnerBoldLineWidth - game.CProps.InnerLineWidth;
                 brushCell.Color = Color.Black;
                 g.FillEllipse(brushCell, cellCenter.X - (minLineLength + shadow) / 2, cellCenter.Y - (minLineLength + shadow) / 2, minLineLength + shadow, minLineLength + shadow);
-                brushCell.Color = colorLine[(int)game.AnimStates2[i].WhoseIs];
+                brushCell.Color = colorLine[(int)game.AnimCollisions[i].WhoseIs];
                 g.FillEllipse(brushCell, cellCenter.X - minLineLength / 2, cellCenter.Y - minLineLength / 2, minLineLength, minLineLength);
             }
 

@@ -39,8 +39,8 @@ namespace HexaLines.GameObjects
 
         private ReDrawGameHandler reDrawGame;
 
-        public List<AnimationState> AnimStates1 = new List<AnimationState>();
-        public List<AnimationState> AnimStates2 = new List<AnimationState>();
+        public List<AnimationState> AnimRemovedCells = new List<AnimationState>();
+        public List<AnimationState> AnimCollisions = new List<AnimationState>();
         public int ActualMoveIndex = 1;
         public Cell.WhoseIsType WhoWon = Cell.WhoseIsType.NoOne;
 
@@ -1356,29 +1356,29 @@ namespace HexaLines.GameObjects
 
         private void timerAnimation_Tick(object sender, EventArgs e)
         {
-            AnimStates1.Sort();
-            for (int i = 0; i < AnimStates1.Count; i++)
+            AnimRemovedCells.Sort();
+            for (int i = 0; i < AnimRemovedCells.Count; i++)
             {
-                AnimStates1[i].State--;
+                AnimRemovedCells[i].State--;
             }
-            for (int i = AnimStates1.Count - 1; i >= 0; i--)
+            for (int i = AnimRemovedCells.Count - 1; i >= 0; i--)
             {
-                if (AnimStates1[i].State == 0)
-                    AnimStates1.RemoveAt(i);
-            }
-
-            AnimStates2.Sort();
-            for (int i = 0; i < AnimStates2.Count; i++)
-            {
-                AnimStates2[i].State--;
-            }
-            for (int i = AnimStates2.Count - 1; i >= 0; i--)
-            {
-                if (AnimStates2[i].State == 0)
-                    AnimStates2.RemoveAt(i);
+                if (AnimRemovedCells[i].State == 0)
+                    AnimRemovedCells.RemoveAt(i);
             }
 
-            if (AnimStates1.Count == 0 && AnimStates2.Count == 0)
+            AnimCollisions.Sort();
+            for (int i = 0; i < AnimCollisions.Count; i++)
+            {
+                AnimCollisions[i].State--;
+            }
+            for (int i = AnimCollisions.Count - 1; i >= 0; i--)
+            {
+                if (AnimCollisions[i].State == 0)
+                    AnimCollisions.RemoveAt(i);
+            }
+
+            if (AnimRemovedCells.Count == 0 && AnimCollisions.Count == 0)
                 TimerAnimation.Enabled = false;
 
             this.reDrawGame();
@@ -1443,8 +1443,8 @@ namespace HexaLines.GameObjects
 
 			// stop animations
 			TimerAnimation.Enabled = false;
-			AnimStates1.Clear();
-			AnimStates2.Clear();
+			AnimRemovedCells.Clear();
+			AnimCollisions.Clear();
 			
 			int count = history.Count - 1;
 			for (int i = count; i >= 0; i--)
@@ -1768,13 +1768,13 @@ namespace HexaLines.GameObjects
                                 subseqRemoved[(int)OnTheMove]++;
 
                                 // animations. If more removed function recalculate game plan is called
-                                this.AnimStates1.Add(new AnimationState(nextCell.Position, 4));
+                                this.AnimRemovedCells.Add(new AnimationState(nextCell.Position, 4));
 
                                 Point animPos = cell.Position;
                                 animPos.X += this.CProps.OuterPointsPosition[outIndex].X;
                                 animPos.Y += this.CProps.OuterPointsPosition[outIndex].Y;
 
-                                this.AnimStates2.Add(new AnimationState(animPos, 4, cell.Exits[outIndex]));
+                                this.AnimCollisions.Add(new AnimationState(animPos, 4, cell.Exits[outIndex]));
                                 if (!TimerAnimation.Enabled)
                                     TimerAnimation.Enabled = true;
                             }
