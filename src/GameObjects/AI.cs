@@ -14,14 +14,14 @@ namespace HexaLines.GameObjects
         private List<Point> rotatableCells = new List<Point>();
         private List<Action> actions = new List<Action>();
         private int[] freeExits = new int[6];
-        private Action memoriedAction;
-        private bool hasMemoriedAction;
+        private Action rememberedAction;
+        private bool hasRememberedAction;
         private List<AIOperation> history = new List<AIOperation>(12 + 1);
         #endregion
         #region Functions
-        public AI(Game gameToDraw, Cell.WhoseIsType who)
+        public AI(Game game, Cell.WhoseIsType who)
         {
-            this.game = gameToDraw;
+            this.game = game;
             this.whoAmI = who;
         }
 
@@ -60,22 +60,22 @@ namespace HexaLines.GameObjects
                 if (this.actions[i].KilledOther)
                 {
                     PerformAction(i);
-                    this.memoriedAction = actions[i];
-                    this.hasMemoriedAction = true;
+                    this.rememberedAction = actions[i];
+                    this.hasRememberedAction = true;
                     return;
                 }
             }
 
-            if (this.hasMemoriedAction)
+            if (this.hasRememberedAction)
             {
-                this.hasMemoriedAction = false;
+                this.hasRememberedAction = false;
                 // Rotating left by r and then by 6 - r brings a tile back to where it started.
                 // Example: a remembered RotateLeft of 2 is undone by 4.
-                int rotate = 6 - this.memoriedAction.RotateLeft;
+                int rotate = 6 - this.rememberedAction.RotateLeft;
                 for (int i = 0; i < this.actions.Count; i++)
                 {
-                    if (this.actions[i].CellIndex.X == this.memoriedAction.CellIndex.X
-                        && this.actions[i].CellIndex.Y == this.memoriedAction.CellIndex.Y
+                    if (this.actions[i].CellIndex.X == this.rememberedAction.CellIndex.X
+                        && this.actions[i].CellIndex.Y == this.rememberedAction.CellIndex.Y
                         && this.actions[i].RotateLeft == rotate)
                     {
                         PerformAction(i);
@@ -132,11 +132,11 @@ namespace HexaLines.GameObjects
         {
             // The move is written into the history before the cycle check, even when another move
             // then replaces it.
-            bool cycly = this.IsCycling(
+            bool cycling = this.IsCycling(
                     actions[i].CellIndex.X,
                     actions[i].CellIndex.Y,
                     actions[i].RotateLeft);
-            if (cycly == false)
+            if (cycling == false)
             {
                 if (this.actions[i].RotateLeft == 0)
                     game.RemoteAddCell(this.actions[i].CellIndex);
@@ -244,9 +244,9 @@ namespace HexaLines.GameObjects
             }
             // The rating methods change freeExits, so this snapshot is copied back before every
             // candidate is rated. This keeps each rating starting from the same counts.
-            int[] freeExt = new int[6];
+            int[] savedFreeExits = new int[6];
             for (int p = 0; p < 6; p++)
-                freeExt[p] = this.freeExits[p];
+                savedFreeExits[p] = this.freeExits[p];
 
             this.actions.Clear();
             for (int i = 0; i < game.AccessibleCells.Count; i++)
@@ -260,7 +260,7 @@ namespace HexaLines.GameObjects
                 tempAction = new Action();
                 tempAction.CellIndex = game.AccessibleCells[i];
                 for (int p = 0; p < 6; p++)
-                    this.freeExits[p] = freeExt[p];
+                    this.freeExits[p] = savedFreeExits[p];
 
                 tempAction = RateAddAction(tempAction, cellNewState);
                 this.actions.Add(tempAction);
@@ -279,19 +279,19 @@ namespace HexaLines.GameObjects
                 // RotateLeft = j + 1. Rotation 0 is left out because it would change nothing.
                 for (int j = 0; j < 5; j++)
                 {
-                    Cell.WhoseIsType tempCwIst = cellNewState[0];
+                    Cell.WhoseIsType firstState = cellNewState[0];
                     for (int k = 0; k < 5; k++)
                     {
                         cellNewState[k] = cellNewState[k + 1];
                     }
-                    cellNewState[5] = tempCwIst;
+                    cellNewState[5] = firstState;
 
                     Action tempAction = new Action();
                     tempAction.CellIndex = rotatableCells[i];
                     tempAction.RotateLeft = j + 1;
                     tempAction.ConnectedFromHisColor = false;
                     for (int p = 0; p < 6; p++)
-                        this.freeExits[p] = freeExt[p];
+                        this.freeExits[p] = savedFreeExits[p];
                     tempAction = RateRotateAction(tempAction, cellNewState);
                     this.actions.Add(tempAction);
                 }
