@@ -534,10 +534,10 @@ namespace HexaLines.Drawers
                     int color = 64 + ((game.AnimFirstCell.State - 7) * 43) / 17;
                     penCell.Color = Color.FromArgb(color, color, color);
                     g.DrawLine(penCell,
-                        ((int)game.CProps.LinePointsPosition[i].X * (game.AnimFirstCell.State - 6)) / 32 + cellCenter.X,
-                        ((int)game.CProps.LinePointsPosition[i].Y * (game.AnimFirstCell.State - 6)) / 32 + cellCenter.Y,
-                        ((int)game.CProps.LinePointsPosition[i].X * game.AnimFirstCell.State) / 32 + cellCenter.X,
-                        ((int)game.CProps.LinePointsPosition[i].Y * game.AnimFirstCell.State) / 32 + cellCenter.Y);
+                        (game.CProps.LinePointsPosition[i].X * (game.AnimFirstCell.State - 6)) / 32 + cellCenter.X,
+                        (game.CProps.LinePointsPosition[i].Y * (game.AnimFirstCell.State - 6)) / 32 + cellCenter.Y,
+                        (game.CProps.LinePointsPosition[i].X * game.AnimFirstCell.State) / 32 + cellCenter.X,
+                        (game.CProps.LinePointsPosition[i].Y * game.AnimFirstCell.State) / 32 + cellCenter.Y);
                 }
             }
 
@@ -1016,11 +1016,11 @@ namespace HexaLines.Drawers
                     }
 
                     brushCell.Color = Color.Black;
-                    width = length - (int)cp.InnerLineWidth;
+                    width = length - cp.InnerLineWidth;
                     g.FillEllipse(brushCell, drawPoints[1].X - width / 2, drawPoints[1].Y - width / 2, width, width);
 
                     brushCell.Color = colorDarkBackground[(int)c.WhoseIs];
-                    width = length - (int)cp.InnerBoldLineWidth;
+                    width = length - cp.InnerBoldLineWidth;
                     g.FillEllipse(brushCell, drawPoints[1].X - width / 2, drawPoints[1].Y - width / 2, width, width);
                     // A ring one pixel wide can fail to show as a filled ellipse, so a short line
                     // marks it.
@@ -1290,11 +1290,11 @@ namespace HexaLines.Drawers
             zoomLightCircles.Add(new Rectangle(x - radius + offset, y - radius + offset, (radius - offset) * 2, (radius - offset) * 2));
 
             Point p1 = new Point(
-                x + (int)(Math.Cos(5.497787143782138) * radius),
-                y - (int)(Math.Sin(5.497787143782138) * radius));
+                x + (int)(Math.Cos(7 * Math.PI / 4) * radius),
+                y - (int)(Math.Sin(7 * Math.PI / 4) * radius));
             Point p2 = new Point(
-                x + (int)(Math.Cos(5.497787143782138) * radius * 1.5),
-                y - (int)(Math.Sin(5.497787143782138) * radius * 1.5));
+                x + (int)(Math.Cos(7 * Math.PI / 4) * radius * 1.5),
+                y - (int)(Math.Sin(7 * Math.PI / 4) * radius * 1.5));
             zoomLightLines.Add(new Point[] { new Point(p1.X + offset, p1.Y - offset), new Point(p2.X + offset, p2.Y - offset) });
             zoomLightLines.Add(new Point[] { 
                 new Point(p1.X, p1.Y), 
@@ -1367,13 +1367,13 @@ namespace HexaLines.Drawers
             {
                 // border points
                 int j = 0;
-                gamePlanBorder[j].X = -((int)(game.CProps.CellWidth / 2) + game.LevelCells * game.CProps.CellWidth);
-                gamePlanBorder[j].Y = (int)(game.CProps.Radius / 2);
+                gamePlanBorder[j].X = -(game.CProps.CellWidth / 2 + game.LevelCells * game.CProps.CellWidth);
+                gamePlanBorder[j].Y = game.CProps.Radius / 2;
                 j++;
                 gamePlanBorder[j].X = gamePlanBorder[j - 1].X;
                 gamePlanBorder[j].Y = -gamePlanBorder[j - 1].Y;
                 j++;
-                gamePlanBorder[j].X = -((int)(game.CProps.CellWidth / 2) + (game.LevelCells - 1) * (int)(game.CProps.CellWidth / 2) + game.CProps.CellWidth / 3);
+                gamePlanBorder[j].X = -(game.CProps.CellWidth / 2 + (game.LevelCells - 1) * (game.CProps.CellWidth / 2) + game.CProps.CellWidth / 3);
                 gamePlanBorder[j].Y = -(game.CProps.Radius + game.LevelCells * (game.CProps.Radius + game.CProps.TopHeight));
                 j++;
                 gamePlanBorder[j].X = -gamePlanBorder[j - 1].X;
@@ -1613,32 +1613,32 @@ namespace HexaLines.Drawers
         /// </summary>
         private void RecalculateAchievePos(Rectangle clipRect)
         {
-            int tower1YSmall = (int)(95 * dpiCoef);
+            int starsTopY = (int)(95 * dpiCoef);
             // Circle centres are placed between 95 units from the top and 28 units above settings
             // item 7, at fixed fractions of the window width and of that span.
-            int tower1YBig = settingsMenu.MenuRect.Y + settingsMenu.Items[7].Rect.Y - (int)(28 * dpiCoef);
+            int starsBottomY = settingsMenu.MenuRect.Y + settingsMenu.Items[7].Rect.Y - (int)(28 * dpiCoef);
             int max = 0;
             int radius = 0;
             int j = 0;
             Point center = new Point();
 
             max = 4;
-            center = new Point(clipRect.Width * 5 / 32, tower1YSmall + (tower1YBig - tower1YSmall) * 10 / 32);
+            center = new Point(clipRect.Width * 5 / 32, starsTopY + (starsBottomY - starsTopY) * 10 / 32);
             radius = (int)(18 * dpiCoef);
             FillCircle(max, radius, ref j, ref center);
 
             max = 6;
-            center = new Point(clipRect.Width * 9 / 32, tower1YSmall + (tower1YBig - tower1YSmall) * 23 / 32);
+            center = new Point(clipRect.Width * 9 / 32, starsTopY + (starsBottomY - starsTopY) * 23 / 32);
             radius = (int)(25 * dpiCoef);
             FillCircle(max, radius, ref j, ref center);
 
             max = 5;
-            center = new Point(clipRect.Width * 14 / 32, tower1YSmall + (tower1YBig - tower1YSmall) * 11 / 32);
+            center = new Point(clipRect.Width * 14 / 32, starsTopY + (starsBottomY - starsTopY) * 11 / 32);
             radius = (int)(20 * dpiCoef);
             FillCircle(max, radius, ref j, ref center);
 
             max = 9;
-            center = new Point(clipRect.Width * 24 / 32, tower1YSmall + (tower1YBig - tower1YSmall) * 19 / 32);
+            center = new Point(clipRect.Width * 24 / 32, starsTopY + (starsBottomY - starsTopY) * 19 / 32);
             radius = (int)(38 * dpiCoef);
             FillCircle(max, radius, ref j, ref center);
             settings.AchievPositions[j] = center;
@@ -1654,10 +1654,10 @@ namespace HexaLines.Drawers
             int angle = 360 / max;
             for (int i = 0; i < max; i++)
             {
-                double angleInDeg = i * angle * Math.PI / 180;
+                double angleInRad = i * angle * Math.PI / 180;
                 settings.AchievPositions[index] = new Point(
-                    center.X - (int)(Math.Cos(angleInDeg) * radius),
-                    center.Y - (int)(Math.Sin(angleInDeg) * radius));
+                    center.X - (int)(Math.Cos(angleInRad) * radius),
+                    center.Y - (int)(Math.Sin(angleInRad) * radius));
                 index++;
             }
         }
