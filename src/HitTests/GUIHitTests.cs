@@ -134,7 +134,7 @@ namespace HexaLines.HitTests
             return settings.AchievSelectedStar;
         }
 
-        public bool GetDemoAlertHitResult(int p, int p_2)
+        public bool GetDemoAlertHitResult(int x, int y)
         {
             return true;
         }

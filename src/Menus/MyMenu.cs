@@ -23,9 +23,9 @@ namespace HexaLines.Menus {
         public int SelectedItem = -1;
         public Rectangle MenuRect = new Rectangle();
         public String[] MenuTitle;
-        bool isHighResulution;
+        bool isHighResolution;
         public MyMenu(bool isHighRes) {
-            isHighResulution = isHighRes;
+            isHighResolution = isHighRes;
         }
         /// <summary>
         /// Lays out the items as equal horizontal bands filling MenuRect, each outlined by an
@@ -36,7 +36,7 @@ namespace HexaLines.Menus {
                 return;
             // Corner cut size. It is capped at half the band height so that the top and bottom
             // cuts of one item never cross; with 15-pixel bands, roundSize becomes 7.
-            int roundSize = isHighResulution ? 10 : 5;
+            int roundSize = isHighResolution ? 10 : 5;
             int itemHeight = MenuRect.Height / Items.Count;
             if (2 * roundSize > itemHeight)
                 roundSize = itemHeight / 2;

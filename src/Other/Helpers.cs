@@ -17,7 +17,7 @@ namespace HexaLines.Other
             for (int i = 0; i < 1000000; i++)
             {
                 actualCell.OldGenerateLines();
-                string actult = "";
+                string pattern = "";
                 bool matched = false;
 
                 // The loop runs seven times with one step each, so the pattern is checked against
@@ -40,8 +40,8 @@ namespace HexaLines.Other
 
                     // Each pattern is 36 characters, one 'x' or '-' per entry of the 6 by 6
                     // MiddleLines grid, read row by row.
-                    actult = sb.ToString();
-                    if (possibilities.ContainsKey(actult))
+                    pattern = sb.ToString();
+                    if (possibilities.ContainsKey(pattern))
                         matched = true;
                 }
 
@@ -55,7 +55,7 @@ namespace HexaLines.Other
                     for (int x = 0; x < 6; x++)
                         if (actualCell.MiddleLines[x, x])
                             count++;
-                    possibilities.Add(actult, count);
+                    possibilities.Add(pattern, count);
                 }
             }
 

@@ -88,28 +88,28 @@ namespace HexaLines.GameObjects.Cells
         /// </summary>
         public static void FillCellsList(int gameMode)
         {
-            string cellsChiffer = "";
+            string cellsPatterns = "";
             if (gameMode == 1)
             {
-                cellsChiffer = Encoding.UTF8.GetString(GameResources.cells2, 0, GameResources.cells2.Length);
+                cellsPatterns = Encoding.UTF8.GetString(GameResources.cells2, 0, GameResources.cells2.Length);
             }
             else
             {
-                cellsChiffer = Encoding.UTF8.GetString(GameResources.cells, 0, GameResources.cells.Length);
+                cellsPatterns = Encoding.UTF8.GetString(GameResources.cells, 0, GameResources.cells.Length);
             }
 
             // The row count assumes 38 characters per pattern, which leaves two characters besides
             // the 36 flags. For example, 380 characters give 10 rows.
-            cellsList = new bool[cellsChiffer.Length / 38, 36];
+            cellsList = new bool[cellsPatterns.Length / 38, 36];
 
             int j = 0, k = 0;
-            for (int i = 0; i < cellsChiffer.Length; i++)
+            for (int i = 0; i < cellsPatterns.Length; i++)
             {
-                if (cellsChiffer[i] == 'x')
+                if (cellsPatterns[i] == 'x')
                 {
                     cellsList[j, k] = true;
                 }
-                else if (cellsChiffer[i] == '-')
+                else if (cellsPatterns[i] == '-')
                 {
                     cellsList[j, k] = false;
                 }
