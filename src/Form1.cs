@@ -110,7 +110,7 @@ namespace HexaLines {
             // LoadSettings must run before this line. Replacing mainMenu or settingsMenu later
             // would leave the drawer holding the old instances.
             drawer = new GDIDrawer(this.game, DPI, mainMenu, settingsMenu, gameStatus, settings);
-            guiHitTest = new GUIHitTests((int)(DPI < 192 ? 41 : 82), DPI, gameStatus, settings);
+            guiHitTest = new GUIHitTests(DPI < 192 ? 41 : 82, DPI, gameStatus, settings);
             soundProvider = new SoundProvider(settings);
             
             
@@ -192,7 +192,7 @@ namespace HexaLines {
         /// </summary>
         private void InitializeMenus()
         {
-            bool largeText = DPI < 192 ? false : true;
+            bool largeText = DPI >= 192;
             mainMenu = new MyMenu(largeText);
             settingsMenu = new MyMenu(largeText);
 
@@ -614,8 +614,8 @@ namespace HexaLines {
             actAnimParamI.BorderWidth = actAnimParam.BorderWidth - Cell.Rand.Next(0, actAnimParam.BorderWidth / 3);            
             actAnimParamI.BorderColor = Color.FromArgb(222, 222, 222);
             int animSpeed = Cell.Rand.Next(20, 50);
-            GameSettings.Settings.MenuAnimState animState1 = new GameSettings.Settings.MenuAnimState(actAnimParam, actAnimParamI, animSpeed);
-            settings.AnimStates.Add(animState1);
+            GameSettings.Settings.MenuAnimState animState = new GameSettings.Settings.MenuAnimState(actAnimParam, actAnimParamI, animSpeed);
+            settings.AnimStates.Add(animState);
 
             // 0 adds a single shape. 1 adds a nested shape at half the radius. 2 adds nested
             // shapes at 2/3 and 1/3 of the radius. All shapes in a group share animSpeed and
@@ -633,8 +633,8 @@ namespace HexaLines {
                 CopyAnimState(actAnimParam2, actAnimParam2I);
                 actAnimParam2I.BorderWidth = actAnimParam2.BorderWidth - Cell.Rand.Next(0, actAnimParam.BorderWidth / 3);
                 actAnimParam2I.BorderColor = Color.FromArgb(222, 222, 222);
-                animState1 = new GameSettings.Settings.MenuAnimState(actAnimParam2, actAnimParam2I, animSpeed);
-                settings.AnimStates.Add(animState1);
+                animState = new GameSettings.Settings.MenuAnimState(actAnimParam2, actAnimParam2I, animSpeed);
+                settings.AnimStates.Add(animState);
                 
                 
             }
@@ -650,8 +650,8 @@ namespace HexaLines {
                 CopyAnimState(actAnimParam2, actAnimParam2I);
                 actAnimParam2I.BorderWidth = actAnimParam2.BorderWidth - Cell.Rand.Next(0, actAnimParam.BorderWidth / 3);
                 actAnimParam2I.BorderColor = Color.FromArgb(222, 222, 222);
-                animState1 = new GameSettings.Settings.MenuAnimState(actAnimParam2, actAnimParam2I, animSpeed);
-                settings.AnimStates.Add(animState1);
+                animState = new GameSettings.Settings.MenuAnimState(actAnimParam2, actAnimParam2I, animSpeed);
+                settings.AnimStates.Add(animState);
 
                 //Dalsi vnorena animace
                 GameSettings.Settings.MenuAnimState.AnimParams actAnimParam3 = new GameSettings.Settings.MenuAnimState.AnimParams();
@@ -667,8 +667,8 @@ namespace HexaLines {
                 // widths of 4 → 3 give 1 here.
                 actAnimParam3I.BorderWidth = actAnimParam2.BorderWidth - actAnimParam2I.BorderWidth;
                 actAnimParam3I.BorderColor = Color.FromArgb(222, 222, 222);
-                animState1 = new GameSettings.Settings.MenuAnimState(actAnimParam3, actAnimParam3I, animSpeed);
-                settings.AnimStates.Add(animState1);
+                animState = new GameSettings.Settings.MenuAnimState(actAnimParam3, actAnimParam3I, animSpeed);
+                settings.AnimStates.Add(animState);
             }
 
         }
@@ -1574,7 +1574,7 @@ namespace HexaLines {
         private void ZoomIn()
         {
             //Zoom je omezen minimalne na vzdalenost 10px / 90 px od nuly
-            if (game.CProps.Radius * 96 / (float)DPI < 90)
+            if (game.CProps.Radius * 96 / DPI < 90)
             {
                 float zoomOnClickCoef = 1.17f;
 
@@ -1582,8 +1582,8 @@ namespace HexaLines {
                 int nextRadius = Convert.ToInt32(game.CProps.Radius * zoomOnClickCoef);
                 
                 //Shift plocha
-                double xShift = (double)(game.GamePlanShift.X * zoomOnClickCoef);
-                double yShift = (double)(game.GamePlanShift.Y * zoomOnClickCoef);
+                double xShift = game.GamePlanShift.X * zoomOnClickCoef;
+                double yShift = game.GamePlanShift.Y * zoomOnClickCoef;
                 game.GamePlanShift = new Point((int)xShift, (int)yShift);
                 game.CProps.Change(nextRadius, 0);
 
@@ -1609,15 +1609,15 @@ namespace HexaLines {
         private void ZoomOut()
         {
             //Zoom je omezen minimalne na vzdalenost 10px / 90 px od nuly
-            if (game.CProps.Radius * 96 / (float)DPI > 16)
+            if (game.CProps.Radius * 96 / DPI > 16)
             {
                 float zoomOnClickCoef = 1.17f;
                 // For example, 35 / 1.17 rounds to 30, which reverses one zoom-in step.
                 int nextRadius = Convert.ToInt32(game.CProps.Radius / zoomOnClickCoef);
 
                 //Shift plocha
-                double xShift = (double)(game.GamePlanShift.X / zoomOnClickCoef);
-                double yShift = (double)(game.GamePlanShift.Y / zoomOnClickCoef);
+                double xShift = game.GamePlanShift.X / zoomOnClickCoef;
+                double yShift = game.GamePlanShift.Y / zoomOnClickCoef;
                 game.GamePlanShift = new Point((int)xShift, (int)yShift);
 
                 game.CProps.Change(nextRadius, 0);

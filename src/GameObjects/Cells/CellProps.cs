@@ -86,8 +86,8 @@ namespace HexaLines.GameObjects.Cells
                 this.OuterPointsPosition[0].Y = -(int)Math.Ceiling((double)(this.Radius + this.TopHeight) / 2);
                 this.OuterPointsPosition[1].X = -this.OuterPointsPosition[0].X;
                 this.OuterPointsPosition[1].Y = this.OuterPointsPosition[0].Y;
-                this.OuterPointsPosition[2].X = (int)((this.LinePointsPosition[1].X + this.LinePointsPosition[2].X) / 2);
-                this.OuterPointsPosition[2].Y = (int)((this.LinePointsPosition[1].Y + this.LinePointsPosition[2].Y) / 2);
+                this.OuterPointsPosition[2].X = (this.LinePointsPosition[1].X + this.LinePointsPosition[2].X) / 2;
+                this.OuterPointsPosition[2].Y = (this.LinePointsPosition[1].Y + this.LinePointsPosition[2].Y) / 2;
                 this.OuterPointsPosition[3].X = this.OuterPointsPosition[0].X + this.CellWidth / 2;
                 this.OuterPointsPosition[3].Y = this.OuterPointsPosition[0].Y + this.Radius + this.TopHeight;
                 this.OuterPointsPosition[4].X = this.OuterPointsPosition[1].X - this.CellWidth / 2;
@@ -99,12 +99,12 @@ namespace HexaLines.GameObjects.Cells
             {
                 // With rotation each outer point is the midpoint of the edge between two
                 // neighbouring vertices; point 0 lies between vertices 5 and 0.
-                this.OuterPointsPosition[0].X = (int)((this.LinePointsPosition[5].X + this.LinePointsPosition[0].X) / 2);
-                this.OuterPointsPosition[0].Y = (int)((this.LinePointsPosition[5].Y + this.LinePointsPosition[0].Y) / 2);
+                this.OuterPointsPosition[0].X = (this.LinePointsPosition[5].X + this.LinePointsPosition[0].X) / 2;
+                this.OuterPointsPosition[0].Y = (this.LinePointsPosition[5].Y + this.LinePointsPosition[0].Y) / 2;
                 for (int i = 0; i < 5; i++)
                 {
-                    this.OuterPointsPosition[i + 1].X = (int)((this.LinePointsPosition[i].X + this.LinePointsPosition[i + 1].X) / 2);
-                    this.OuterPointsPosition[i + 1].Y = (int)((this.LinePointsPosition[i].Y + this.LinePointsPosition[i + 1].Y) / 2);
+                    this.OuterPointsPosition[i + 1].X = (this.LinePointsPosition[i].X + this.LinePointsPosition[i + 1].X) / 2;
+                    this.OuterPointsPosition[i + 1].Y = (this.LinePointsPosition[i].Y + this.LinePointsPosition[i + 1].Y) / 2;
                 }
             }
 
@@ -127,7 +127,7 @@ namespace HexaLines.GameObjects.Cells
             this.OuterLineWidth = 1;
             this.OuterBoldLineWidth = 2;
             // Never less than 2; for r = 20 it is 3.
-            this.InnerLineWidth = Math.Max(2, (int)(r / 6));
+            this.InnerLineWidth = Math.Max(2, r / 6);
             // At least 2 wider than the inner line; the second term keeps the gap to it even, so
             // the bold line grows equally on both sides.
             this.InnerBoldLineWidth = Math.Max(this.InnerLineWidth + 2, (((((r / 4) - this.InnerLineWidth) / 2) * 2) + this.InnerLineWidth));
