@@ -178,6 +178,20 @@ namespace HexaLines.Tests
             Assert.Equal(Whose.Player1, game.WhoWon);
             Assert.Equal(1, settings.WonGames[0]);
             Assert.True(settings.Achievements[10] && settings.Achievements[14]);
+
+            // Red, the only human, is reached by blue on blue's move, then the plan fills: no human seat is left to average.
+            game = TestEnv.NewGame(2, out settings);
+            game.PlayerType[1] = game.PlayerType[2] = Game.PlayerTypes.Computer;
+            game.StartGame();
+            game.AddCellToIndex(new Point(1, 3), TestEnv.Line(0, 1));
+            game.AddCellToIndex(new Point(1, 2), TestEnv.Line(1, 2, 3));
+            game.OnTheMove = Whose.Player3;
+            game.AddCellToIndex(new Point(1, 1), TestEnv.Line(3, 4));
+            Assert.False(game.PlayerIsAlive[0]);
+            while (game.AccessibleCells.Count > 0)
+                game.AddCellToIndex(game.AccessibleCells[0], TestEnv.Blank());
+            Assert.Equal(0, settings.AverageScore[0]);
+            Assert.Equal(1, settings.FinishedGames[0]);
         }
 
         [Fact]

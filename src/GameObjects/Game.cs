@@ -976,7 +976,8 @@ namespace HexaLines.GameObjects
             }
             int finGames = settings.FinishedGames[LevelCells - 2];
             int newAvgScore = (int)((settings.AverageScore[LevelCells - 2] * finGames + allScoreCompute) / ((float)finGames + theCountComputed));
-            settings.AverageScore[LevelCells - 2] = newAvgScore;
+            if (theCountComputed > 0)
+                settings.AverageScore[LevelCells - 2] = newAvgScore;
             settings.FinishedGames[LevelCells - 2]++;
             settings.SumFinishedGames++;
 
