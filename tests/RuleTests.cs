@@ -192,6 +192,18 @@ namespace HexaLines.Tests
                 game.AddCellToIndex(game.AccessibleCells[0], TestEnv.Blank());
             Assert.Equal(0, settings.AverageScore[0]);
             Assert.Equal(1, settings.FinishedGames[0]);
+
+            // Red's last tile both fills the plan and leaves red alone: the game is counted once.
+            game = TestEnv.NewGame(2, out settings);
+            game.PlayerType[1] = Game.PlayerTypes.Off;
+            game.StartGame();
+            var route = new List<Point> { new Point(1, 1), new Point(1, 2), new Point(1, 3) };
+            while (game.AccessibleCells.Count > route.Count)
+                game.AddCellToIndex(game.AccessibleCells.Find(p => !route.Contains(p)), TestEnv.Blank());
+            TestEnv.PourRedIntoBlueSource(game);
+            Assert.True(game.AccessibleCells.Count == 0 && !game.PlayerIsAlive[2]);
+            Assert.Equal(1, settings.FinishedGames[0]);
+            Assert.Equal(1, settings.SumFinishedGames);
         }
 
         [Fact]

@@ -825,7 +825,7 @@ namespace HexaLines.GameObjects
                 alivePlayers++;
             if (PlayerIsAlive[2])
                 alivePlayers++;
-            if (alivePlayers <= 1)
+            if (alivePlayers <= 1 && gameStatus.Status == GameStatus.StatusType.Active)
                 EndOfGame();
 
             if (gameStatus.Status != GameStatus.StatusType.Active) // EndOfGame menu
